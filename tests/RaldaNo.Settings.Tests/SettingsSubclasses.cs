@@ -42,5 +42,9 @@ public class CleaningSettings : MultiConfigAppSettingsBase
     {
     }
 
-    public override void DoCleanupOldLogFiles() => Cleaned.Set();
+    public override void DoCleanupOldLogFiles()
+    {
+        m_CleanupTimer.Stop(); // once is enough for the test; no 50 ms timer left running
+        Cleaned.Set();
+    }
 }

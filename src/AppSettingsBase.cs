@@ -15,6 +15,7 @@ public abstract class AppSettingsBase
     #region Fields
     protected readonly AppSettingsReader m_Reader;
     protected DateTime? m_LastCleanupDate;
+    private static Mutex m_AppMutex;
 
     #region Static Props
     public static bool DesignMode { get; set; }
@@ -96,9 +97,8 @@ public abstract class AppSettingsBase
         if (!createdNew)
             return false;
 
-        // GC.KeepAlive only covers this method's scope. Once it returns, nothing in this method
-        // holds a reference to the mutex.
-        GC.KeepAlive(appMutex);
+        // Kept in a static field, so the mutex is not collected and closed after this returns.
+        m_AppMutex = appMutex;
 
         return true;
     }

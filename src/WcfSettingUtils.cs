@@ -30,10 +30,10 @@ public static class WcfSettingUtils
   {
     if ((object) endpointAddressString == null)
       endpointAddressString = string.Empty;
-    // When an endpoint name is given, the binding comes from the named client endpoint. The
-    // address string is still used, and null becomes empty.
+    // When an endpoint name is given, the binding comes from the named client endpoint, and so
+    // does the address unless one is given.
     if (!string.IsNullOrEmpty(endpointName))
-      return new DuplexChannelFactory<T>(callbackType, endpointName, new EndpointAddress(endpointAddressString));
+      return string.IsNullOrWhiteSpace(endpointAddressString) ? new DuplexChannelFactory<T>(callbackType, endpointName) : new DuplexChannelFactory<T>(callbackType, endpointName, new EndpointAddress(endpointAddressString));
 
     var endpointAddress = new EndpointAddress(endpointAddressString);
     var binding = GetBinding(endpointAddress, (string) null, (string) null, true);

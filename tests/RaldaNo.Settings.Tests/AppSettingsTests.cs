@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Threading;
 using RaldaNo.TDData.Core;
 using RaldaNo.TDMessage.Core;
 using Xunit;
@@ -178,7 +179,15 @@ public class AppSettingsTests : IDisposable
     {
         var appName = "RaldaNo.Tests." + Guid.NewGuid().ToString("N");
 
-        Assert.True(AppSettingsBase.CheckForAnotherInstance(appName));
+        var first = false;
+        // On a thread of its own, so that no stack slot of this one keeps the mutex alive.
+        var thread = new Thread(() => first = AppSettingsBase.CheckForAnotherInstance(appName));
+        thread.Start();
+        thread.Join();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+
+        Assert.True(first);
         Assert.False(AppSettingsBase.CheckForAnotherInstance(appName));
     }
 

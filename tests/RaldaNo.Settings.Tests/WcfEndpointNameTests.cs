@@ -46,6 +46,7 @@ public class WcfEndpointNameTests
 
             Assert.True(callback.Received.Wait(TimeSpan.FromSeconds(10)));
             Assert.Equal("ping", callback.Text);
+            Assert.Equal(new Uri("net.tcp://127.0.0.1:8523/duplex"), WcfSettingUtils.CreateDuplexChannelFactoryByEndpointName<IDuplexEcho>("DuplexEcho", typeof(EchoCallback)).Endpoint.Address.Uri);
         }
         finally
         {

@@ -24,9 +24,8 @@ public class MenuDatabase : IComparable
     public int CompareTo(object obj)
     {
         var itemA = (MenuDatabase)obj;
-        // An item with index -1 passed as the argument always ranks this item after it, even when
-        // both are -1.
-        if (itemA.MenuItemIndex == -1)
+        // An item with index -1 passed as the argument ranks this item after it, unless both are -1.
+        if (itemA.MenuItemIndex == -1 && MenuItemIndex != -1)
             return 1;
 
         if (itemA.MenuItemIndex == MenuItemIndex)

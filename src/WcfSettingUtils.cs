@@ -68,8 +68,9 @@ public static class WcfSettingUtils
     lock (m_LockObject)
     {
       // Only named bindings are cached. Unnamed lookups re-open the configuration every time.
-      if (!string.IsNullOrWhiteSpace(bindingName) && m_BindingCache.ContainsKey(bindingName))
-        return m_BindingCache[bindingName];
+      var cacheKey = $"{bindingName}|{endpointAddress.Uri.Scheme}|{duplex}|{configFilePath}";
+      if (!string.IsNullOrWhiteSpace(bindingName) && m_BindingCache.ContainsKey(cacheKey))
+        return m_BindingCache[cacheKey];
 
       var appDomainIdSet = System.Web.HttpRuntime.AppDomainId != null;
       var webConfig = string.IsNullOrWhiteSpace(configFilePath) ? appDomainIdSet ? System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration("~") : ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None) : ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap
@@ -113,9 +114,8 @@ public static class WcfSettingUtils
       if (bindingName != null)
       {
         binding.Name = bindingName;
-        // The cache key is the name alone, ignoring config path and scheme, so the first binding
-        // cached under a name is returned for every later request with that name.
-        m_BindingCache[bindingName] = binding;
+        // Cached under the name, scheme, duplex flag and config path of the request.
+        m_BindingCache[cacheKey] = binding;
       }
 
       return binding;

@@ -49,7 +49,6 @@ public class WcfBindingTests
             var factory = WcfSettingUtils.CreateChannelFactoryByEndpointAddress<IEcho>("net.tcp://127.0.0.1:1/echo", "FromFile", file);
 
             Assert.Equal(2048, Assert.IsType<NetTcpBinding>(factory.Endpoint.Binding).MaxReceivedMessageSize);
-            WcfSettingUtils.ClearCache(); // a cached TcpLarge would be returned whatever the file
             Assert.Throws<Exception>(() => WcfSettingUtils.CreateChannelFactoryByEndpointAddress<IEcho>("net.tcp://127.0.0.1:1/echo", "TcpLarge", file));
         }
         finally

@@ -28,7 +28,7 @@ public static class WcfSettingUtils
 
   public static DuplexChannelFactory<T> CreateDuplexChannelFactoryByEndpointName<T>(string endpointName, Type callbackType, string endpointAddressString = null, bool useProtobuf = false, Action<ServiceEndpoint> addBehavoiurAction = null)
   {
-    if ((object) endpointAddressString == null)
+    if (endpointAddressString == null)
       endpointAddressString = string.Empty;
     // When an endpoint name is given, the binding comes from the named client endpoint, and so
     // does the address unless one is given.
@@ -36,7 +36,7 @@ public static class WcfSettingUtils
       return string.IsNullOrWhiteSpace(endpointAddressString) ? new DuplexChannelFactory<T>(callbackType, endpointName) : new DuplexChannelFactory<T>(callbackType, endpointName, new EndpointAddress(endpointAddressString));
 
     var endpointAddress = new EndpointAddress(endpointAddressString);
-    var binding = GetBinding(endpointAddress, (string) null, (string) null, true);
+    var binding = GetBinding(endpointAddress, null, null, true);
     var serviceEndpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof (T)), binding, endpointAddress);
     // The behaviour callback runs for net.tcp even when useProtobuf is false.
     if ((useProtobuf || endpointAddress.Uri.Scheme == "net.tcp") && addBehavoiurAction != null)

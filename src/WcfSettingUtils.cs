@@ -73,7 +73,7 @@ public static class WcfSettingUtils
         return m_BindingCache[cacheKey];
 
       var appDomainIdSet = System.Web.HttpRuntime.AppDomainId != null;
-      var webConfig = string.IsNullOrWhiteSpace(configFilePath) ? appDomainIdSet ? System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration("~") : ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None) : ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap
+      var configuration = string.IsNullOrWhiteSpace(configFilePath) ? appDomainIdSet ? System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration("~") : ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None) : ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap
       {
         ExeConfigFilename = configFilePath
       }, ConfigurationUserLevel.None);
@@ -81,7 +81,7 @@ public static class WcfSettingUtils
       IBindingConfigurationElement configurationElement = null;
       BindingCollectionElement bindingCollectionElement = null;
 
-      var sectionGroup = ServiceModelSectionGroup.GetSectionGroup(webConfig);
+      var sectionGroup = ServiceModelSectionGroup.GetSectionGroup(configuration);
       if (sectionGroup != null)
       {
         switch (endpointAddress.Uri.Scheme)
